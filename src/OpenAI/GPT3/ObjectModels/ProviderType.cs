@@ -1,0 +1,8 @@
+namespace OpenAI.GPT3.ObjectModels;
+
+public enum ProviderType
+{
+    OpenAi,
+    DeepSeek,
+    Gemini
+}

@@ -1,0 +1,3 @@
+namespace OpenAI.GPT3.ObjectModels.RequestModels;
+
+public class RunRequest;

@@ -1,0 +1,9 @@
+using System.Text.Json.Serialization;
+
+namespace OpenAI.GPT3.ObjectModels.ResponseModels;
+
+public class EmbeddingResponse
+{
+    [JsonPropertyName("index")] public int Index { get; set; }
+    [JsonPropertyName("embedding")] public List<double> Embedding { get; set; } = new();
+}

@@ -1,0 +1,9 @@
+using System.Text.Json.Serialization;
+
+namespace OpenAI.GPT3.ObjectModels.ResponseModels;
+
+public class MessageContent
+{
+    [JsonPropertyName("type")] public string? Type { get; set; }
+    [JsonPropertyName("text")] public MessageText? Text { get; set; }
+}

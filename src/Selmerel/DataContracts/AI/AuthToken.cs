@@ -1,0 +1,6 @@
+namespace Selmerel.DataContracts.AI;
+
+public class AuthToken
+{
+    public string? Value { get; set; }
+}
