@@ -20,6 +20,7 @@ public class OpenAiProxyTests
     private const string Message = """{"id":"msg_1","role":"user","content":[{"type":"text","text":{"value":"Hi"}}],"created_at":1765640000}""";
     private const string Run = """{"id":"run_1","assistant_id":"asst_1","status":"queued","created_at":1765640000}""";
 
+    private static readonly DateTime Created = new(2025, 12, 13, 15, 33, 20, DateTimeKind.Utc);
     private static readonly TestConnection Connection = new();
     private static readonly AiSdkOptions Options = new() { Model = "gpt-4o" };
     private RecordingHandler _handler = null!;
@@ -143,7 +144,7 @@ public class OpenAiProxyTests
 
         Assert.Equal(["POST " + Base + "threads", "GET " + Base + "threads/thread_1", "POST " + Base + "threads/thread_1", "DELETE " + Base + "threads/thread_1"], Enumerable.Range(0, 4).Select(_handler.Path));
         Assert.All(_handler.Requests, r => Assert.Equal("assistants=v2", r.Request.Headers.GetValues("OpenAI-Beta").Single()));
-        Assert.All(new[] { created, got, updated }, t => Assert.Equal(("thread_1", "v"), (t.Id, t.Metadata!["k"])));
+        Assert.All(new[] { created, got, updated }, t => Assert.Equal(("thread_1", "v", Created), (t.Id, t.Metadata!["k"], t.CreatedAt)));
         Assert.Equal("Thread with ID thread_9 not found.", missing.Message);
     }
 
@@ -161,7 +162,7 @@ public class OpenAiProxyTests
         var messages = Base + "threads/thread_1/messages";
         Assert.Equal(["POST " + messages, "GET " + messages + "/msg_1", "POST " + messages + "/msg_1", "GET " + messages], Enumerable.Range(0, 4).Select(_handler.Path));
         Assert.Equal("""{"role":"user","content":"Hi"}""", _handler.Requests[0].Body);
-        Assert.All(new[] { created, got, updated }, m => Assert.Equal(("msg_1", "thread_1", "user", "Hi"), (m.Id, m.ThreadId, m.Role, m.Content)));
+        Assert.All(new[] { created, got, updated }, m => Assert.Equal(("msg_1", "thread_1", "user", "Hi", Created), (m.Id, m.ThreadId, m.Role, m.Content, m.CreatedAt)));
         Assert.Equal(["msg_1", "msg_2"], list.Select(m => m.Id));
         Assert.Equal("Message with ID msg_9 not found in thread thread_1.", missing.Message);
     }
@@ -181,7 +182,7 @@ public class OpenAiProxyTests
         var run = Base + "threads/thread_1/runs";
         Assert.Equal(["POST " + run, "GET " + run + "/run_1", "POST " + run + "/run_1", "GET " + run, "POST " + run + "/run_1/cancel", "POST " + run + "/run_1/submit_tool_outputs"], Enumerable.Range(0, 6).Select(_handler.Path));
         Assert.Equal("""{"tool_outputs":[{"tool_call_id":"c1","output":"42"}]}""", _handler.Requests[5].Body);
-        Assert.All(new[] { created, got, updated, list.Single() }, r => Assert.Equal(("run_1", "thread_1", "asst_1", "queued"), (r.Id, r.ThreadId, r.AssistantId, r.Status)));
+        Assert.All(new[] { created, got, updated, list.Single() }, r => Assert.Equal(("run_1", "thread_1", "asst_1", "queued", Created), (r.Id, r.ThreadId, r.AssistantId, r.Status, r.CreatedAt)));
         Assert.Equal(("cancelled", "in_progress"), (cancelled.Status, submitted.Status));
     }
 }

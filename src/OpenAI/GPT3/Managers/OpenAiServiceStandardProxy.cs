@@ -228,7 +228,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
         return new LLMThread
         {
             Id = result.Id,
-            CreatedAt = DateTime.FromBinary(result.CreatedAt),
+            CreatedAt = DateTimeOffset.FromUnixTimeSeconds(result.CreatedAt).UtcDateTime,
             Metadata = result.Metadata,
         };
     }
@@ -241,7 +241,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
             ThreadId = threadId,
             Role = result.Role,
             Content = result.Content.FirstOrDefault()?.Text?.Value ?? string.Empty,
-            CreatedAt = DateTime.FromBinary(result.CreatedAt),
+            CreatedAt = DateTimeOffset.FromUnixTimeSeconds(result.CreatedAt).UtcDateTime,
             Metadata = result.Metadata,
         };
     }
@@ -254,7 +254,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
             ThreadId = threadId,
             AssistantId = result.AssistantId,
             Status = result.Status,
-            CreatedAt = DateTime.FromBinary(result.CreatedAt),
+            CreatedAt = DateTimeOffset.FromUnixTimeSeconds(result.CreatedAt).UtcDateTime,
             Metadata = result.Metadata,
         };
     }
