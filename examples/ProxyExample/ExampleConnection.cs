@@ -1,0 +1,8 @@
+using Selmerel.DataContracts.AI;
+
+namespace ProxyExample;
+
+public class ExampleConnection(string token) : ILLMConnection
+{
+    public AuthToken AuthToken { get; } = new() { Value = token };
+}
