@@ -5,8 +5,6 @@ namespace OpenAI.GPT3.ObjectModels.RequestModels;
 
 public class ToolCall
 {
-    [JsonPropertyName("id")] public string? Id { get; set; }
-    [JsonPropertyName("type")] public string? Type { get; set; }
     [JsonPropertyName("function")] public FunctionCall? FunctionCall { get; set; }
 
     public FunctionDefinition ToFunctionDefinition() =>

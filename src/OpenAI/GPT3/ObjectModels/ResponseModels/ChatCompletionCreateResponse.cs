@@ -5,7 +5,6 @@ namespace OpenAI.GPT3.ObjectModels.ResponseModels;
 
 public class ChatCompletionCreateResponse
 {
-    [JsonPropertyName("id")] public string? Id { get; set; }
     [JsonPropertyName("model")] public string? Model { get; set; }
     [JsonPropertyName("choices")] public List<ChatChoiceResponse> Choices { get; set; } = new();
     [JsonPropertyName("usage")] public UsageResponse Usage { get; set; } = new();

@@ -4,6 +4,5 @@ namespace OpenAI.GPT3.ObjectModels.ResponseModels;
 
 public class EmbeddingResponse
 {
-    [JsonPropertyName("index")] public int Index { get; set; }
     [JsonPropertyName("embedding")] public List<double> Embedding { get; set; } = new();
 }

@@ -4,6 +4,5 @@ namespace OpenAI.GPT3.ObjectModels.ResponseModels;
 
 public class MessageContent
 {
-    [JsonPropertyName("type")] public string? Type { get; set; }
     [JsonPropertyName("text")] public MessageText? Text { get; set; }
 }

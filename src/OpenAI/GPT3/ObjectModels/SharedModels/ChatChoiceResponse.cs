@@ -5,7 +5,6 @@ namespace OpenAI.GPT3.ObjectModels.SharedModels;
 
 public class ChatChoiceResponse
 {
-    [JsonPropertyName("index")] public int Index { get; set; }
     [JsonPropertyName("message")] public ChatMessage Message { get; set; } = null!;
     [JsonPropertyName("delta")] public ChatMessage Delta { get; set; } = null!;
     [JsonPropertyName("finish_reason")] public string? FinishReason { get; set; }

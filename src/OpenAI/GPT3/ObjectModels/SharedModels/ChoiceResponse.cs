@@ -4,7 +4,6 @@ namespace OpenAI.GPT3.ObjectModels.SharedModels;
 
 public class ChoiceResponse
 {
-    [JsonPropertyName("index")] public int Index { get; set; }
     [JsonPropertyName("text")] public string? Text { get; set; }
     [JsonPropertyName("finish_reason")] public string? FinishReason { get; set; }
 }
