@@ -1,3 +1,4 @@
+using System.Net;
 using OpenAI.GPT3.Managers;
 using Selmerel.DataContracts;
 using Selmerel.DataContracts.AI;
@@ -14,6 +15,11 @@ public class OpenAiProxyTests
         data: {"model":"m","choices":[{"delta":{"content":"lo"},"finish_reason":"stop"}]}
 
         data: [DONE]
+        """;
+    internal const string PromptStream = """
+        data: {"choices":[{"text":"a"}]}
+
+        data: {"choices":[{"text":"b","finish_reason":"stop"}]}
         """;
     internal const string Completion = """{"choices":[{"text":"done"}],"usage":{"prompt_tokens":2,"completion_tokens":1}}""";
     private const string Thread = """{"id":"thread_1","created_at":1765640000,"metadata":{"k":"v"}}""";
@@ -35,6 +41,9 @@ public class OpenAiProxyTests
         _handler = new RecordingHandler(answers);
         return new OpenAiServiceStandardProxy(new HttpClient(_handler) { BaseAddress = new Uri(Base) });
     }
+
+    private void AssertEachRequestSentTheToken() =>
+        Assert.All(_handler.Requests, r => Assert.Equal("Bearer sk-test", r.Request.Headers.Authorization?.ToString()));
 
     [Fact]
     public async Task Chat_SendsTokenModelAndMessages_AndMapsTextTokensCostAndToolCalls()
@@ -59,6 +68,7 @@ public class OpenAiProxyTests
         Assert.Contains("\"stream\":true", _handler.Requests.Single().Body);
         Assert.Equal(["Hel", "lo"], tokens.Select(t => t.Content));
         Assert.Equal([false, true], tokens.Select(t => t.IsComplete));
+        AssertEachRequestSentTheToken();
     }
 
     [Fact]
@@ -73,12 +83,7 @@ public class OpenAiProxyTests
     [Fact]
     public async Task PromptCompletion_AndItsStream()
     {
-        var stream = """
-            data: {"choices":[{"text":"a"}]}
-
-            data: {"choices":[{"text":"b","finish_reason":"stop"}]}
-            """;
-        var proxy = Proxy(Completion, stream);
+        var proxy = Proxy(Completion, PromptStream);
 
         var result = await proxy.GetCompletionResponseAsync("Say", Connection, default, Options);
         var tokens = await proxy.StreamCompletionResponseAsync("Say", Connection, default, Options).ToListAsync();
@@ -88,6 +93,7 @@ public class OpenAiProxyTests
         Assert.Equal(("done", 2, 1, "OpenAi"), (result.Result, result.InputTokens, result.OutputTokens, result.Provider));
         Assert.Equal(["a", "b"], tokens.Select(t => t.Content));
         Assert.True(tokens[1].IsComplete);
+        AssertEachRequestSentTheToken();
     }
 
     [Fact]
@@ -103,6 +109,7 @@ public class OpenAiProxyTests
         Assert.Equal("""{"input":["a","b"],"model":"gpt-4o"}""", _handler.Requests[1].Body);
         Assert.Equal([0.5, 1], one);
         Assert.Equal([1, 2, 3, 4], several);
+        AssertEachRequestSentTheToken();
     }
 
     [Fact]
@@ -113,6 +120,7 @@ public class OpenAiProxyTests
         Assert.Equal("POST " + Base + "images/generations", _handler.Path(0));
         Assert.Equal("""{"prompt":"a cat","response_format":"b64_json"}""", _handler.Requests[0].Body);
         Assert.Equal([1, 2, 3], Assert.Single(images));
+        AssertEachRequestSentTheToken();
     }
 
     [Fact]
@@ -129,6 +137,7 @@ public class OpenAiProxyTests
         }
 
         Assert.Equal("hello", text);
+        AssertEachRequestSentTheToken();
     }
 
     [Fact]
@@ -146,6 +155,7 @@ public class OpenAiProxyTests
         Assert.All(_handler.Requests, r => Assert.Equal("assistants=v2", r.Request.Headers.GetValues("OpenAI-Beta").Single()));
         Assert.All(new[] { created, got, updated }, t => Assert.Equal(("thread_1", "v", Created), (t.Id, t.Metadata!["k"], t.CreatedAt)));
         Assert.Equal("Thread with ID thread_9 not found.", missing.Message);
+        AssertEachRequestSentTheToken();
     }
 
     [Fact]
@@ -165,12 +175,13 @@ public class OpenAiProxyTests
         Assert.All(new[] { created, got, updated }, m => Assert.Equal(("msg_1", "thread_1", "user", "Hi", Created), (m.Id, m.ThreadId, m.Role, m.Content, m.CreatedAt)));
         Assert.Equal(["msg_1", "msg_2"], list.Select(m => m.Id));
         Assert.Equal("Message with ID msg_9 not found in thread thread_1.", missing.Message);
+        AssertEachRequestSentTheToken();
     }
 
     [Fact]
-    public async Task Runs_CreateGetUpdateListCancelSubmit()
+    public async Task Runs_CreateGetUpdateListCancelSubmit_AndUnknownIdThrows()
     {
-        var proxy = Proxy(Run, Run, Run, $$"""{"data":[{{Run}}]}""", Run.Replace("queued", "cancelled"), Run.Replace("queued", "in_progress"));
+        var proxy = Proxy(Run, Run, Run, $$"""{"data":[{{Run}}]}""", Run.Replace("queued", "cancelled"), Run.Replace("queued", "in_progress"), "404");
 
         var created = await proxy.CreateRunAsync("thread_1", Connection, default, Options);
         var got = await proxy.GetRunAsync("thread_1", "run_1", Connection, default, Options);
@@ -178,11 +189,14 @@ public class OpenAiProxyTests
         var list = await proxy.ListRunsAsync("thread_1", Connection, default, Options);
         var cancelled = await proxy.CancelRunAsync("thread_1", "run_1", Connection, default, Options);
         var submitted = await proxy.SubmitToolOutputsAsync("thread_1", "run_1", [new LLMToolOutput { ToolCallId = "c1", Output = "42" }], Connection, default, Options);
+        var missing = await Assert.ThrowsAsync<HttpRequestException>(() => proxy.GetRunAsync("thread_1", "run_9", Connection, default, Options));
 
         var run = Base + "threads/thread_1/runs";
         Assert.Equal(["POST " + run, "GET " + run + "/run_1", "POST " + run + "/run_1", "GET " + run, "POST " + run + "/run_1/cancel", "POST " + run + "/run_1/submit_tool_outputs"], Enumerable.Range(0, 6).Select(_handler.Path));
         Assert.Equal("""{"tool_outputs":[{"tool_call_id":"c1","output":"42"}]}""", _handler.Requests[5].Body);
         Assert.All(new[] { created, got, updated, list.Single() }, r => Assert.Equal(("run_1", "thread_1", "asst_1", "queued", Created), (r.Id, r.ThreadId, r.AssistantId, r.Status, r.CreatedAt)));
         Assert.Equal(("cancelled", "in_progress"), (cancelled.Status, submitted.Status));
+        Assert.Equal(HttpStatusCode.NotFound, missing.StatusCode);
+        AssertEachRequestSentTheToken();
     }
 }

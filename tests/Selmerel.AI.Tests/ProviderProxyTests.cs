@@ -15,9 +15,9 @@ public class ProviderProxyTests
     [Theory]
     [InlineData("DeepSeek", "https://api.deepseek.com/v1/")]
     [InlineData("Gemini", "https://generativelanguage.googleapis.com/v1beta/openai/")]
-    public async Task ChatPromptAndStream_GoToTheProvidersAddress(string provider, string address)
+    public async Task ChatPromptAndStreams_GoToTheProvidersAddress_WithTheToken(string provider, string address)
     {
-        var handler = new RecordingHandler(ChatAnswer("Hi"), Completion, ChatStream);
+        var handler = new RecordingHandler(ChatAnswer("Hi"), Completion, ChatStream, PromptStream);
         var client = new HttpClient(handler);
         object proxy = provider == "DeepSeek" ? new DeepSeekServiceStandardProxy(client) : new GeminiServiceStandardProxy(client);
         var options = new AiSdkOptions { Model = "m" };
@@ -25,13 +25,15 @@ public class ProviderProxyTests
         var chat = await ((ILLMChatCompletionService)proxy).GetChatCompletionAsync(User("Hello"), Connection, default, options);
         var prompt = await ((ILLMCompletionService)proxy).GetCompletionResponseAsync("Say", Connection, default, options);
         var tokens = await ((ILLMChatCompletionService)proxy).StreamChatCompletionAsync(User("Hello"), Connection, default, options).ToListAsync();
+        var promptTokens = await ((ILLMCompletionService)proxy).StreamCompletionResponseAsync("Say", Connection, default, options).ToListAsync();
 
         Assert.Equal(["POST " + address + "chat/completions", "POST " + address + "completions", "POST " + address + "chat/completions"], Enumerable.Range(0, 3).Select(handler.Path));
-        Assert.Equal("Bearer sk-test", handler.Requests[0].Request.Headers.Authorization?.ToString());
+        Assert.All(handler.Requests, r => Assert.Equal("Bearer sk-test", r.Request.Headers.Authorization?.ToString()));
         Assert.Equal(("Hi", provider, "m"), (chat.Result, chat.Provider, chat.Model));
         Assert.Equal("done", prompt.Result);
         Assert.Equal(["Hel", "lo"], tokens.Select(t => t.Content));
         Assert.Equal(("m", "stop"), (tokens[1].Model, tokens[1].FinishReason));
+        Assert.Equal(["a", "b"], promptTokens.Select(t => t.Content));
     }
 
     [Fact]

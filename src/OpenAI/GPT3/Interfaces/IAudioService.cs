@@ -5,5 +5,5 @@ namespace OpenAI.GPT3.Interfaces;
 
 public interface IAudioService
 {
-    Task<AudioCreateTranscriptionResponse> CreateTranscription(AudioCreateTranscriptionRequest request, CancellationToken cancellationToken = default);
+    Task<AudioCreateTranscriptionResponse> CreateTranscription(AudioCreateTranscriptionRequest request, CancellationToken cancellationToken = default, string? apiKey = null);
 }

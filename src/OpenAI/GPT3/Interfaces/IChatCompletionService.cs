@@ -10,5 +10,5 @@ public interface IChatCompletionService
     /// </summary>
     Task<ChatCompletionCreateResponse> CreateCompletion(ChatCompletionCreateRequest request, string? organization = null, string? apiKey = null, string? modelId = null, CancellationToken cancellationToken = default, bool logProbs = false);
 
-    IAsyncEnumerable<ChatCompletionCreateResponse> CreateCompletionAsStream(ChatCompletionCreateRequest request, string? modelId = null, CancellationToken cancellationToken = default);
+    IAsyncEnumerable<ChatCompletionCreateResponse> CreateCompletionAsStream(ChatCompletionCreateRequest request, string? modelId = null, CancellationToken cancellationToken = default, string? apiKey = null);
 }

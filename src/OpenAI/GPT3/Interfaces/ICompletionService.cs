@@ -5,7 +5,7 @@ namespace OpenAI.GPT3.Interfaces;
 
 public interface ICompletionService
 {
-    Task<CompletionCreateResponse> CreateCompletion(CompletionCreateRequest request, string? modelId = null, CancellationToken cancellationToken = default);
+    Task<CompletionCreateResponse> CreateCompletion(CompletionCreateRequest request, string? modelId = null, CancellationToken cancellationToken = default, string? apiKey = null);
 
-    IAsyncEnumerable<CompletionCreateResponse> CreateCompletionAsStream(CompletionCreateRequest request, string? modelId = null, CancellationToken cancellationToken = default);
+    IAsyncEnumerable<CompletionCreateResponse> CreateCompletionAsStream(CompletionCreateRequest request, string? modelId = null, CancellationToken cancellationToken = default, string? apiKey = null);
 }

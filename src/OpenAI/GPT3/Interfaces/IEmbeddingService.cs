@@ -5,5 +5,5 @@ namespace OpenAI.GPT3.Interfaces;
 
 public interface IEmbeddingService
 {
-    Task<EmbeddingCreateResponse> CreateEmbedding(EmbeddingCreateRequest request, CancellationToken cancellationToken = default);
+    Task<EmbeddingCreateResponse> CreateEmbedding(EmbeddingCreateRequest request, CancellationToken cancellationToken = default, string? apiKey = null);
 }

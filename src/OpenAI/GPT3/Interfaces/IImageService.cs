@@ -5,5 +5,5 @@ namespace OpenAI.GPT3.Interfaces;
 
 public interface IImageService
 {
-    Task<ImageCreateResponse> CreateImage(ImageCreateRequest request, CancellationToken cancellationToken = default);
+    Task<ImageCreateResponse> CreateImage(ImageCreateRequest request, CancellationToken cancellationToken = default, string? apiKey = null);
 }

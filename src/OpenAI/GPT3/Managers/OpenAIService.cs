@@ -10,7 +10,7 @@ namespace OpenAI.GPT3.Managers;
 
 /// <summary>
 /// Sends every request through the HttpClient it is handed, to that client's BaseAddress when it has one,
-/// else to the provider's address. The client itself is left as it is.
+/// else to the provider's address. The client itself is left as it is. A given apiKey is sent as the bearer token of that request alone.
 /// </summary>
 public class OpenAIService : IOpenAIService, IChatCompletionService, ICompletionService, IEmbeddingService, IImageService, IAudioService, IThreadService
 {
@@ -30,12 +30,17 @@ public class OpenAIService : IOpenAIService, IChatCompletionService, ICompletion
     public IAudioService Audio => this;
     public IThreadService Threads => this;
 
-    private HttpRequestMessage Request(HttpMethod method, string path, object? body = null, bool assistants = false)
+    private HttpRequestMessage Request(HttpMethod method, string path, object? body = null, string? apiKey = null, bool assistants = false)
     {
         var request = new HttpRequestMessage(method, new Uri(_baseAddress, path));
         if (body != null)
         {
             request.Content = JsonContent.Create(body, body.GetType(), options: HttpClientExtensions.JsonOptions);
+        }
+
+        if (!string.IsNullOrEmpty(apiKey))
+        {
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", apiKey);
         }
 
         if (assistants)
@@ -49,11 +54,11 @@ public class OpenAIService : IOpenAIService, IChatCompletionService, ICompletion
     private async Task<T> Send<T>(HttpRequestMessage request, CancellationToken cancellationToken) =>
         (await _httpClient.SendAndReadAsAsync<T>(request, cancellationToken))!;
 
-    private Task<T> Assistants<T>(HttpMethod method, string path, object? body, CancellationToken cancellationToken) =>
-        Send<T>(Request(method, path, body, true), cancellationToken);
+    private Task<T> Assistants<T>(HttpMethod method, string path, object? body, CancellationToken cancellationToken, string? apiKey) =>
+        Send<T>(Request(method, path, body, apiKey, true), cancellationToken);
 
-    private Task<T?> AssistantsGetOrNull<T>(string path, CancellationToken cancellationToken) =>
-        _httpClient.SendAndReadAsAsync<T>(Request(HttpMethod.Get, path, null, true), cancellationToken, true);
+    private Task<T?> AssistantsGetOrNull<T>(string path, CancellationToken cancellationToken, string? apiKey) =>
+        _httpClient.SendAndReadAsAsync<T>(Request(HttpMethod.Get, path, null, apiKey, true), cancellationToken, true);
 
     public Task<ChatCompletionCreateResponse> CreateCompletion(ChatCompletionCreateRequest request, string? organization = null, string? apiKey = null, string? modelId = null, CancellationToken cancellationToken = default, bool logProbs = false)
     {
@@ -63,45 +68,40 @@ public class OpenAIService : IOpenAIService, IChatCompletionService, ICompletion
             request.LogProbs = true;
         }
 
-        var message = Request(HttpMethod.Post, "chat/completions", request);
+        var message = Request(HttpMethod.Post, "chat/completions", request, apiKey);
         if (!string.IsNullOrEmpty(organization))
         {
             message.Headers.Add("OpenAI-Organization", organization);
         }
 
-        if (!string.IsNullOrEmpty(apiKey))
-        {
-            message.Headers.Authorization = new AuthenticationHeaderValue("Bearer", apiKey);
-        }
-
         return Send<ChatCompletionCreateResponse>(message, cancellationToken);
     }
 
-    public IAsyncEnumerable<ChatCompletionCreateResponse> CreateCompletionAsStream(ChatCompletionCreateRequest request, string? modelId = null, CancellationToken cancellationToken = default)
+    public IAsyncEnumerable<ChatCompletionCreateResponse> CreateCompletionAsStream(ChatCompletionCreateRequest request, string? modelId = null, CancellationToken cancellationToken = default, string? apiKey = null)
     {
         request.Model = modelId ?? request.Model;
-        return _httpClient.SendAndReadAsStreamAsync<ChatCompletionCreateResponse>(Request(HttpMethod.Post, "chat/completions", request), cancellationToken);
+        return _httpClient.SendAndReadAsStreamAsync<ChatCompletionCreateResponse>(Request(HttpMethod.Post, "chat/completions", request, apiKey), cancellationToken);
     }
 
-    public Task<CompletionCreateResponse> CreateCompletion(CompletionCreateRequest request, string? modelId = null, CancellationToken cancellationToken = default)
+    public Task<CompletionCreateResponse> CreateCompletion(CompletionCreateRequest request, string? modelId = null, CancellationToken cancellationToken = default, string? apiKey = null)
     {
         request.Model = modelId ?? request.Model;
-        return Send<CompletionCreateResponse>(Request(HttpMethod.Post, "completions", request), cancellationToken);
+        return Send<CompletionCreateResponse>(Request(HttpMethod.Post, "completions", request, apiKey), cancellationToken);
     }
 
-    public IAsyncEnumerable<CompletionCreateResponse> CreateCompletionAsStream(CompletionCreateRequest request, string? modelId = null, CancellationToken cancellationToken = default)
+    public IAsyncEnumerable<CompletionCreateResponse> CreateCompletionAsStream(CompletionCreateRequest request, string? modelId = null, CancellationToken cancellationToken = default, string? apiKey = null)
     {
         request.Model = modelId ?? request.Model;
-        return _httpClient.SendAndReadAsStreamAsync<CompletionCreateResponse>(Request(HttpMethod.Post, "completions", request), cancellationToken);
+        return _httpClient.SendAndReadAsStreamAsync<CompletionCreateResponse>(Request(HttpMethod.Post, "completions", request, apiKey), cancellationToken);
     }
 
-    public Task<EmbeddingCreateResponse> CreateEmbedding(EmbeddingCreateRequest request, CancellationToken cancellationToken = default) =>
-        Send<EmbeddingCreateResponse>(Request(HttpMethod.Post, "embeddings", request), cancellationToken);
+    public Task<EmbeddingCreateResponse> CreateEmbedding(EmbeddingCreateRequest request, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        Send<EmbeddingCreateResponse>(Request(HttpMethod.Post, "embeddings", request, apiKey), cancellationToken);
 
-    public Task<ImageCreateResponse> CreateImage(ImageCreateRequest request, CancellationToken cancellationToken = default) =>
-        Send<ImageCreateResponse>(Request(HttpMethod.Post, "images/generations", request), cancellationToken);
+    public Task<ImageCreateResponse> CreateImage(ImageCreateRequest request, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        Send<ImageCreateResponse>(Request(HttpMethod.Post, "images/generations", request, apiKey), cancellationToken);
 
-    public Task<AudioCreateTranscriptionResponse> CreateTranscription(AudioCreateTranscriptionRequest request, CancellationToken cancellationToken = default)
+    public Task<AudioCreateTranscriptionResponse> CreateTranscription(AudioCreateTranscriptionRequest request, CancellationToken cancellationToken = default, string? apiKey = null)
     {
         var form = new MultipartFormDataContent { { new ByteArrayContent(request.File), "file", "audio" } };
         var fields = new Dictionary<string, string?>
@@ -117,50 +117,50 @@ public class OpenAIService : IOpenAIService, IChatCompletionService, ICompletion
             form.Add(new StringContent(value!), name);
         }
 
-        var message = Request(HttpMethod.Post, "audio/transcriptions");
+        var message = Request(HttpMethod.Post, "audio/transcriptions", null, apiKey);
         message.Content = form;
         return Send<AudioCreateTranscriptionResponse>(message, cancellationToken);
     }
 
-    public Task<ThreadResponse> CreateThreadAsync(ThreadRequest request, CancellationToken cancellationToken = default) =>
-        Assistants<ThreadResponse>(HttpMethod.Post, "threads", request, cancellationToken);
+    public Task<ThreadResponse> CreateThreadAsync(ThreadRequest request, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        Assistants<ThreadResponse>(HttpMethod.Post, "threads", request, cancellationToken, apiKey);
 
-    public Task<ThreadResponse?> GetThreadAsync(string threadId, CancellationToken cancellationToken = default) =>
-        AssistantsGetOrNull<ThreadResponse>($"threads/{threadId}", cancellationToken);
+    public Task<ThreadResponse?> GetThreadAsync(string threadId, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        AssistantsGetOrNull<ThreadResponse>($"threads/{threadId}", cancellationToken, apiKey);
 
-    public Task<ThreadResponse> ModifyThreadAsync(string threadId, ThreadRequest request, CancellationToken cancellationToken = default) =>
-        Assistants<ThreadResponse>(HttpMethod.Post, $"threads/{threadId}", request, cancellationToken);
+    public Task<ThreadResponse> ModifyThreadAsync(string threadId, ThreadRequest request, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        Assistants<ThreadResponse>(HttpMethod.Post, $"threads/{threadId}", request, cancellationToken, apiKey);
 
-    public Task DeleteThreadAsync(string threadId, CancellationToken cancellationToken = default) =>
-        Assistants<object>(HttpMethod.Delete, $"threads/{threadId}", null, cancellationToken);
+    public Task DeleteThreadAsync(string threadId, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        Assistants<object>(HttpMethod.Delete, $"threads/{threadId}", null, cancellationToken, apiKey);
 
-    public Task<MessageResponse> CreateThreadMessageAsync(string threadId, ChatMessage message, CancellationToken cancellationToken = default) =>
-        Assistants<MessageResponse>(HttpMethod.Post, $"threads/{threadId}/messages", message, cancellationToken);
+    public Task<MessageResponse> CreateThreadMessageAsync(string threadId, ChatMessage message, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        Assistants<MessageResponse>(HttpMethod.Post, $"threads/{threadId}/messages", message, cancellationToken, apiKey);
 
-    public Task<MessageResponse?> GetThreadMessageAsync(string threadId, string messageId, CancellationToken cancellationToken = default) =>
-        AssistantsGetOrNull<MessageResponse>($"threads/{threadId}/messages/{messageId}", cancellationToken);
+    public Task<MessageResponse?> GetThreadMessageAsync(string threadId, string messageId, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        AssistantsGetOrNull<MessageResponse>($"threads/{threadId}/messages/{messageId}", cancellationToken, apiKey);
 
-    public Task<MessageResponse> ModifyThreadMessageAsync(string threadId, string messageId, MessageModifyRequest request, CancellationToken cancellationToken = default) =>
-        Assistants<MessageResponse>(HttpMethod.Post, $"threads/{threadId}/messages/{messageId}", request, cancellationToken);
+    public Task<MessageResponse> ModifyThreadMessageAsync(string threadId, string messageId, MessageModifyRequest request, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        Assistants<MessageResponse>(HttpMethod.Post, $"threads/{threadId}/messages/{messageId}", request, cancellationToken, apiKey);
 
-    public Task<ListResponse<MessageResponse>> ListThreadMessagesAsync(string threadId, PaginationRequest? request, CancellationToken cancellationToken = default) =>
-        Assistants<ListResponse<MessageResponse>>(HttpMethod.Get, $"threads/{threadId}/messages{request?.ToQueryString()}", null, cancellationToken);
+    public Task<ListResponse<MessageResponse>> ListThreadMessagesAsync(string threadId, PaginationRequest? request, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        Assistants<ListResponse<MessageResponse>>(HttpMethod.Get, $"threads/{threadId}/messages{request?.ToQueryString()}", null, cancellationToken, apiKey);
 
-    public Task<RunResponse> CreateRunAsync(string threadId, RunRequest request, CancellationToken cancellationToken = default) =>
-        Assistants<RunResponse>(HttpMethod.Post, $"threads/{threadId}/runs", request, cancellationToken);
+    public Task<RunResponse> CreateRunAsync(string threadId, RunRequest request, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        Assistants<RunResponse>(HttpMethod.Post, $"threads/{threadId}/runs", request, cancellationToken, apiKey);
 
-    public Task<RunResponse?> GetRunAsync(string threadId, string runId, CancellationToken cancellationToken = default) =>
-        AssistantsGetOrNull<RunResponse>($"threads/{threadId}/runs/{runId}", cancellationToken);
+    public Task<RunResponse> GetRunAsync(string threadId, string runId, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        Assistants<RunResponse>(HttpMethod.Get, $"threads/{threadId}/runs/{runId}", null, cancellationToken, apiKey);
 
-    public Task<RunResponse> ModifyRunAsync(string threadId, string runId, RunModifyRequest request, CancellationToken cancellationToken = default) =>
-        Assistants<RunResponse>(HttpMethod.Post, $"threads/{threadId}/runs/{runId}", request, cancellationToken);
+    public Task<RunResponse> ModifyRunAsync(string threadId, string runId, RunModifyRequest request, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        Assistants<RunResponse>(HttpMethod.Post, $"threads/{threadId}/runs/{runId}", request, cancellationToken, apiKey);
 
-    public Task<ListResponse<RunResponse>> ListRunsAsync(string threadId, PaginationRequest? request, CancellationToken cancellationToken = default) =>
-        Assistants<ListResponse<RunResponse>>(HttpMethod.Get, $"threads/{threadId}/runs{request?.ToQueryString()}", null, cancellationToken);
+    public Task<ListResponse<RunResponse>> ListRunsAsync(string threadId, PaginationRequest? request, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        Assistants<ListResponse<RunResponse>>(HttpMethod.Get, $"threads/{threadId}/runs{request?.ToQueryString()}", null, cancellationToken, apiKey);
 
-    public Task<RunResponse> CancelRunAsync(string threadId, string runId, CancellationToken cancellationToken = default) =>
-        Assistants<RunResponse>(HttpMethod.Post, $"threads/{threadId}/runs/{runId}/cancel", null, cancellationToken);
+    public Task<RunResponse> CancelRunAsync(string threadId, string runId, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        Assistants<RunResponse>(HttpMethod.Post, $"threads/{threadId}/runs/{runId}/cancel", null, cancellationToken, apiKey);
 
-    public Task<RunResponse> SubmitToolOutputsAsync(string threadId, string runId, ToolOutputsRequest request, CancellationToken cancellationToken = default) =>
-        Assistants<RunResponse>(HttpMethod.Post, $"threads/{threadId}/runs/{runId}/submit_tool_outputs", request, cancellationToken);
+    public Task<RunResponse> SubmitToolOutputsAsync(string threadId, string runId, ToolOutputsRequest request, CancellationToken cancellationToken = default, string? apiKey = null) =>
+        Assistants<RunResponse>(HttpMethod.Post, $"threads/{threadId}/runs/{runId}/submit_tool_outputs", request, cancellationToken, apiKey);
 }

@@ -25,8 +25,6 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
     {
         var request = ChatCompletionCreateRequest.FromAiSdkOptions(options);
         request.Messages = messages.Select(m => new ChatMessage(m.Role, m.Content)).ToList();
-        // Only this call passes the connection's auth token; the other calls in this class go
-        // through the service with the options built in the constructor.
         var response = await _openAiService.ChatCompletion.CreateCompletion(request, null, connection.AuthToken.Value, options.Model, token, false);
 
         // Only the first choice is read; if the response has no choices, both Result and
@@ -62,7 +60,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
         request.Messages = messages.Select(m => new ChatMessage(m.Role, m.Content)).ToList();
         request.Stream = true;
 
-        var stream = _openAiService.ChatCompletion.CreateCompletionAsStream(request, options.Model, token);
+        var stream = _openAiService.ChatCompletion.CreateCompletionAsStream(request, options.Model, token, connection.AuthToken.Value);
         // Enumerating by hand with await using makes sure the underlying stream is disposed even
         // when the consumer stops early or the token is cancelled.
         await using var enumerator = stream.GetAsyncEnumerator();
@@ -113,7 +111,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
         // are always null.
         var request = CompletionCreateRequest.FromLLMOptions(options);
         request.Prompt = prompt;
-        var response = await _openAiService.Completions.CreateCompletion(request, options.Model, cancelationToken);
+        var response = await _openAiService.Completions.CreateCompletion(request, options.Model, cancelationToken, connection.AuthToken.Value);
 
         var result = new LLMCompletionResponse
         {
@@ -142,7 +140,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
         request.Prompt = prompt;
         request.Stream = true;
 
-        var stream = _openAiService.Completions.CreateCompletionAsStream(request, options.Model, token);
+        var stream = _openAiService.Completions.CreateCompletionAsStream(request, options.Model, token, connection.AuthToken.Value);
         await using var enumerator = stream.GetAsyncEnumerator();
 
         while (await enumerator.MoveNextAsync().ConfigureAwait(false))
@@ -169,7 +167,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
             Model = options.Model
         };
 
-        var result = await _openAiService.Embeddings.CreateEmbedding(request, cancellationToken);
+        var result = await _openAiService.Embeddings.CreateEmbedding(request, cancellationToken, connection.AuthToken.Value);
         // Embeddings from every returned item are concatenated into one flat array, so with
         // several items the caller must know the vector length to split it. Two inputs of 1536
         // dimensions give one array of 3072 values.
@@ -185,7 +183,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
             Model = options.Model
         };
 
-        var result = await _openAiService.Embeddings.CreateEmbedding(request, cancellationToken);
+        var result = await _openAiService.Embeddings.CreateEmbedding(request, cancellationToken, connection.AuthToken.Value);
         // Same flattening as the single-input overload: n inputs of d dimensions come back as n*d
         // values in response order, with no boundary markers.
         return result.Data.SelectMany(d => d.Embedding).ToArray();
@@ -198,7 +196,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
             Prompt = prompt,
         };
 
-        var result = await _openAiService.Image.CreateImage(request, cancellationToken);
+        var result = await _openAiService.Image.CreateImage(request, cancellationToken, connection.AuthToken.Value);
         // Each image result is expected as base64; Convert.FromBase64String throws FormatException
         // on a missing or malformed value, failing the whole call.
         return result.Results.Select(r => Convert.FromBase64String(r.B64)).ToList();
@@ -216,7 +214,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
             Temperature = options.Temperature,
         };
 
-        var result = await _openAiService.Audio.CreateTranscription(request, cancellationToken);
+        var result = await _openAiService.Audio.CreateTranscription(request, cancellationToken, connection.AuthToken.Value);
         return result.Text;
     }
 
@@ -269,7 +267,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
             Messages = new List<ChatMessage>()
         };
 
-        var response = await _openAiService.Threads.CreateThreadAsync(request, token);
+        var response = await _openAiService.Threads.CreateThreadAsync(request, token, connection.AuthToken.Value);
         return MapToLLMThread(response.Id, response);
     }
 
@@ -279,7 +277,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
         CancellationToken token,
         AiSdkOptions options)
     {
-        var result = await _openAiService.Threads.GetThreadAsync(threadId, token);
+        var result = await _openAiService.Threads.GetThreadAsync(threadId, token, connection.AuthToken.Value);
         // A null result is turned into a generic Exception naming the missing id, rather than
         // returning null to the caller.
         if (result == null)
@@ -299,7 +297,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
         // The modify request is sent with no fields set, as with UpdateMessageAsync and
         // UpdateRunAsync; nothing from the options is copied into it.
         var request = new ThreadRequest();
-        var response = await _openAiService.Threads.ModifyThreadAsync(threadId, request, token);
+        var response = await _openAiService.Threads.ModifyThreadAsync(threadId, request, token, connection.AuthToken.Value);
         return MapToLLMThread(threadId, response);
     }
 
@@ -309,7 +307,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
         CancellationToken token,
         AiSdkOptions options)
     {
-        await _openAiService.Threads.DeleteThreadAsync(threadId, token);
+        await _openAiService.Threads.DeleteThreadAsync(threadId, token, connection.AuthToken.Value);
     }
 
     public async Task<LLMMessage> CreateMessageAsync(
@@ -321,7 +319,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
     {
         // Messages added through this method always carry the "user" role.
         var message = new ChatMessage("user", content);
-        var result = await _openAiService.Threads.CreateThreadMessageAsync(threadId, message, token);
+        var result = await _openAiService.Threads.CreateThreadMessageAsync(threadId, message, token, connection.AuthToken.Value);
         return MapToLLMMessage(threadId, result);
     }
 
@@ -332,7 +330,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
         CancellationToken token,
         AiSdkOptions options)
     {
-        var result = await _openAiService.Threads.GetThreadMessageAsync(threadId, messageId, token);
+        var result = await _openAiService.Threads.GetThreadMessageAsync(threadId, messageId, token, connection.AuthToken.Value);
         if (result == null)
         {
             throw new Exception($"Message with ID {messageId} not found in thread {threadId}.");
@@ -349,7 +347,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
         AiSdkOptions options)
     {
         var request = new MessageModifyRequest();
-        var response = await _openAiService.Threads.ModifyThreadMessageAsync(threadId, messageId, request, token);
+        var response = await _openAiService.Threads.ModifyThreadMessageAsync(threadId, messageId, request, token, connection.AuthToken.Value);
         return MapToLLMMessage(threadId, response);
     }
 
@@ -357,7 +355,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
     {
         // No paging options are passed, so only what the service returns for a single default
         // request is mapped.
-        var response = await _openAiService.Threads.ListThreadMessagesAsync(threadId, null, token);
+        var response = await _openAiService.Threads.ListThreadMessagesAsync(threadId, null, token, connection.AuthToken.Value);
         return response.Data.Select(message => MapToLLMMessage(threadId, message)).ToList();
     }
 
@@ -370,7 +368,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
         // The run request is sent with no fields set; the options, including the model, are not
         // passed to it.
         var request = new RunRequest();
-        var result = await _openAiService.Threads.CreateRunAsync(threadId, request, token);
+        var result = await _openAiService.Threads.CreateRunAsync(threadId, request, token, connection.AuthToken.Value);
         return MapToLLMRun(threadId, result);
     }
 
@@ -381,7 +379,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
         CancellationToken token,
         AiSdkOptions options)
     {
-        var result = await _openAiService.Threads.GetRunAsync(threadId, runId, token);
+        var result = await _openAiService.Threads.GetRunAsync(threadId, runId, token, connection.AuthToken.Value);
         return MapToLLMRun(threadId, result);
     }
 
@@ -393,13 +391,13 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
         AiSdkOptions options)
     {
         var request = new RunModifyRequest();
-        var result = await _openAiService.Threads.ModifyRunAsync(threadId, runId, request, token);
+        var result = await _openAiService.Threads.ModifyRunAsync(threadId, runId, request, token, connection.AuthToken.Value);
         return MapToLLMRun(threadId, result);
     }
 
     public async Task<List<LLMRun>> ListRunsAsync(string threadId, ILLMConnection connection, CancellationToken token, AiSdkOptions options)
     {
-        var response = await _openAiService.Threads.ListRunsAsync(threadId, null, token);
+        var response = await _openAiService.Threads.ListRunsAsync(threadId, null, token, connection.AuthToken.Value);
         return response.Data.Select(run => MapToLLMRun(threadId, run)).ToList();
     }
 
@@ -410,7 +408,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
         CancellationToken token,
         AiSdkOptions options)
     {
-        var result = await _openAiService.Threads.CancelRunAsync(threadId, runId, token);
+        var result = await _openAiService.Threads.CancelRunAsync(threadId, runId, token, connection.AuthToken.Value);
         return MapToLLMRun(threadId, result);
     }
 
@@ -432,7 +430,7 @@ public class OpenAiServiceStandardProxy : ILLMChatCompletionService, ILLMComplet
                 Output = output.Output
             }).ToList()
         };
-        var result = await _openAiService.Threads.SubmitToolOutputsAsync(threadId, runId, request, token);
+        var result = await _openAiService.Threads.SubmitToolOutputsAsync(threadId, runId, request, token, connection.AuthToken.Value);
         return MapToLLMRun(threadId, result);
     }
 }

@@ -1,7 +1,7 @@
 namespace Selmerel.DataContracts.AI;
 
 /// <summary>
-/// Handed in by the platform; AuthToken.Value is the bearer token sent with each chat request.
+/// Handed in by the platform; AuthToken.Value is the bearer token sent with each request.
 /// </summary>
 public interface ILLMConnection
 {

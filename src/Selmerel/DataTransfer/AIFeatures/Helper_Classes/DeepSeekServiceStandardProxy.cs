@@ -65,7 +65,7 @@ public class DeepSeekServiceStandardProxy : ILLMCompletionService, ILLMChatCompl
             request.Stream = true;
 
             var stream =
-                _openAiService.ChatCompletion.CreateCompletionAsStream(request, options.Model, token);
+                _openAiService.ChatCompletion.CreateCompletionAsStream(request, options.Model, token, connection.AuthToken?.Value);
 
             await foreach (var response in stream)
             {
@@ -115,7 +115,7 @@ public class DeepSeekServiceStandardProxy : ILLMCompletionService, ILLMChatCompl
             request.Prompt = prompt;
 
             // Only the first choice's text is read, and each missing piece gives a null Result.
-            var result = await _openAiService.Completions.CreateCompletion(request, options.Model, cancelationToken);
+            var result = await _openAiService.Completions.CreateCompletion(request, options.Model, cancelationToken, connection.AuthToken?.Value);
 
             return new LLMCompletionResponse
             {
@@ -136,7 +136,7 @@ public class DeepSeekServiceStandardProxy : ILLMCompletionService, ILLMChatCompl
             request.Stream = true;
 
             var stream =
-                _openAiService.Completions.CreateCompletionAsStream(request, options?.Model, token);
+                _openAiService.Completions.CreateCompletionAsStream(request, options?.Model, token, connection.AuthToken?.Value);
 
             await foreach (var response in stream)
             {

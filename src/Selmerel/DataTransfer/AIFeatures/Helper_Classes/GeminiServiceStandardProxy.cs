@@ -58,7 +58,7 @@ public class GeminiServiceStandardProxy : ILLMCompletionService, ILLMChatComplet
         // The streaming request must carry Stream = true as well as use the stream call.
         sdkRequest.Stream = true;
 
-        var responseBody = _openAiService.ChatCompletion.CreateCompletionAsStream(sdkRequest, options.Model, token);
+        var responseBody = _openAiService.ChatCompletion.CreateCompletionAsStream(sdkRequest, options.Model, token, connection.AuthToken?.Value);
 
         await foreach (var item in responseBody)
         {
@@ -102,7 +102,7 @@ public class GeminiServiceStandardProxy : ILLMCompletionService, ILLMChatComplet
         var sdkRequest = CompletionCreateRequest.FromLLMOptions(options);
         sdkRequest.Prompt = prompt;
 
-        var response = await _openAiService.Completions.CreateCompletion(sdkRequest, options.Model, cancelationToken);
+        var response = await _openAiService.Completions.CreateCompletion(sdkRequest, options.Model, cancelationToken, connection.AuthToken?.Value);
 
         return new LLMCompletionResponse
         {
@@ -121,7 +121,7 @@ public class GeminiServiceStandardProxy : ILLMCompletionService, ILLMChatComplet
         sdkRequest.Stream = true;
 
         // Options may be null here, in which case no model is passed.
-        var responseBody = _openAiService.Completions.CreateCompletionAsStream(sdkRequest, options?.Model, token);
+        var responseBody = _openAiService.Completions.CreateCompletionAsStream(sdkRequest, options?.Model, token, connection.AuthToken?.Value);
 
         await foreach (var item in responseBody)
         {
