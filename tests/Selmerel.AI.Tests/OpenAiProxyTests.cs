@@ -42,8 +42,8 @@ public class OpenAiProxyTests
         return new OpenAiServiceStandardProxy(new HttpClient(_handler) { BaseAddress = new Uri(Base) });
     }
 
-    private void AssertEachRequestSentTheToken() =>
-        Assert.All(_handler.Requests, r => Assert.Equal("Bearer sk-test", r.Request.Headers.Authorization?.ToString()));
+    internal static void AssertEachRequestSentTheToken(RecordingHandler handler) =>
+        Assert.All(handler.Requests, r => Assert.Equal("Bearer sk-test", r.Request.Headers.Authorization?.ToString()));
 
     [Fact]
     public async Task Chat_SendsTokenModelAndMessages_AndMapsTextTokensCostAndToolCalls()
@@ -68,7 +68,7 @@ public class OpenAiProxyTests
         Assert.Contains("\"stream\":true", _handler.Requests.Single().Body);
         Assert.Equal(["Hel", "lo"], tokens.Select(t => t.Content));
         Assert.Equal([false, true], tokens.Select(t => t.IsComplete));
-        AssertEachRequestSentTheToken();
+        AssertEachRequestSentTheToken(_handler);
     }
 
     [Fact]
@@ -93,7 +93,7 @@ public class OpenAiProxyTests
         Assert.Equal(("done", 2, 1, "OpenAi"), (result.Result, result.InputTokens, result.OutputTokens, result.Provider));
         Assert.Equal(["a", "b"], tokens.Select(t => t.Content));
         Assert.True(tokens[1].IsComplete);
-        AssertEachRequestSentTheToken();
+        AssertEachRequestSentTheToken(_handler);
     }
 
     [Fact]
@@ -109,7 +109,7 @@ public class OpenAiProxyTests
         Assert.Equal("""{"input":["a","b"],"model":"gpt-4o"}""", _handler.Requests[1].Body);
         Assert.Equal([0.5, 1], one);
         Assert.Equal([1, 2, 3, 4], several);
-        AssertEachRequestSentTheToken();
+        AssertEachRequestSentTheToken(_handler);
     }
 
     [Fact]
@@ -120,7 +120,7 @@ public class OpenAiProxyTests
         Assert.Equal("POST " + Base + "images/generations", _handler.Path(0));
         Assert.Equal("""{"prompt":"a cat","response_format":"b64_json"}""", _handler.Requests[0].Body);
         Assert.Equal([1, 2, 3], Assert.Single(images));
-        AssertEachRequestSentTheToken();
+        AssertEachRequestSentTheToken(_handler);
     }
 
     [Fact]
@@ -137,7 +137,7 @@ public class OpenAiProxyTests
         }
 
         Assert.Equal("hello", text);
-        AssertEachRequestSentTheToken();
+        AssertEachRequestSentTheToken(_handler);
     }
 
     [Fact]
@@ -155,7 +155,7 @@ public class OpenAiProxyTests
         Assert.All(_handler.Requests, r => Assert.Equal("assistants=v2", r.Request.Headers.GetValues("OpenAI-Beta").Single()));
         Assert.All(new[] { created, got, updated }, t => Assert.Equal(("thread_1", "v", Created), (t.Id, t.Metadata!["k"], t.CreatedAt)));
         Assert.Equal("Thread with ID thread_9 not found.", missing.Message);
-        AssertEachRequestSentTheToken();
+        AssertEachRequestSentTheToken(_handler);
     }
 
     [Fact]
@@ -175,7 +175,7 @@ public class OpenAiProxyTests
         Assert.All(new[] { created, got, updated }, m => Assert.Equal(("msg_1", "thread_1", "user", "Hi", Created), (m.Id, m.ThreadId, m.Role, m.Content, m.CreatedAt)));
         Assert.Equal(["msg_1", "msg_2"], list.Select(m => m.Id));
         Assert.Equal("Message with ID msg_9 not found in thread thread_1.", missing.Message);
-        AssertEachRequestSentTheToken();
+        AssertEachRequestSentTheToken(_handler);
     }
 
     [Fact]
@@ -197,6 +197,6 @@ public class OpenAiProxyTests
         Assert.All(new[] { created, got, updated, list.Single() }, r => Assert.Equal(("run_1", "thread_1", "asst_1", "queued", Created), (r.Id, r.ThreadId, r.AssistantId, r.Status, r.CreatedAt)));
         Assert.Equal(("cancelled", "in_progress"), (cancelled.Status, submitted.Status));
         Assert.Equal(HttpStatusCode.NotFound, missing.StatusCode);
-        AssertEachRequestSentTheToken();
+        AssertEachRequestSentTheToken(_handler);
     }
 }

@@ -28,7 +28,7 @@ public class ProviderProxyTests
         var promptTokens = await ((ILLMCompletionService)proxy).StreamCompletionResponseAsync("Say", Connection, default, options).ToListAsync();
 
         Assert.Equal(["POST " + address + "chat/completions", "POST " + address + "completions", "POST " + address + "chat/completions"], Enumerable.Range(0, 3).Select(handler.Path));
-        Assert.All(handler.Requests, r => Assert.Equal("Bearer sk-test", r.Request.Headers.Authorization?.ToString()));
+        AssertEachRequestSentTheToken(handler);
         Assert.Equal(("Hi", provider, "m"), (chat.Result, chat.Provider, chat.Model));
         Assert.Equal("done", prompt.Result);
         Assert.Equal(["Hel", "lo"], tokens.Select(t => t.Content));
