@@ -58,9 +58,9 @@ public class GeminiServiceStandardProxy : ILLMCompletionService, ILLMChatComplet
         // The streaming request must carry Stream = true as well as use the stream call.
         sdkRequest.Stream = true;
 
-        var responseBody = _openAiService.ChatCompletion.CreateCompletionAsStream(sdkRequest, options.Model, token, connection.AuthToken?.Value);
+        var stream = _openAiService.ChatCompletion.CreateCompletionAsStream(sdkRequest, options.Model, token, connection.AuthToken?.Value);
 
-        await foreach (var item in responseBody)
+        await foreach (var item in stream)
         {
             var chatChoiceResponse = item.Choices.FirstOrDefault();
             // Chunks without any choice carry nothing to report and are skipped.
@@ -121,20 +121,20 @@ public class GeminiServiceStandardProxy : ILLMCompletionService, ILLMChatComplet
         sdkRequest.Stream = true;
 
         // Options may be null here, in which case no model is passed.
-        var responseBody = _openAiService.Completions.CreateCompletionAsStream(sdkRequest, options?.Model, token, connection.AuthToken?.Value);
+        var stream = _openAiService.Completions.CreateCompletionAsStream(sdkRequest, options?.Model, token, connection.AuthToken?.Value);
 
-        await foreach (var item in responseBody)
+        await foreach (var item in stream)
         {
-            var chatChoiceResponse = item.Choices.FirstOrDefault();
-            if (chatChoiceResponse == null)
+            var choiceResponse = item.Choices.FirstOrDefault();
+            if (choiceResponse == null)
                 continue;
 
             var responseMessage = new StreamingToken
             {
-                Content = chatChoiceResponse.Text,
-                IsComplete = !string.IsNullOrWhiteSpace(chatChoiceResponse.FinishReason),
+                Content = choiceResponse.Text,
+                IsComplete = !string.IsNullOrWhiteSpace(choiceResponse.FinishReason),
                 Model = item.Model,
-                FinishReason = chatChoiceResponse.FinishReason
+                FinishReason = choiceResponse.FinishReason
             };
 
             yield return responseMessage;
