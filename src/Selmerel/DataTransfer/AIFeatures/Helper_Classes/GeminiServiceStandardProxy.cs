@@ -69,15 +69,13 @@ public class GeminiServiceStandardProxy : ILLMCompletionService, ILLMChatComplet
 
             // Only a non-blank finish reason marks the final chunk. Delta content may be null on
             // such chunks.
-            var responseMessage = new StreamingToken
+            yield return new StreamingToken
             {
                 Content = chatChoiceResponse.Delta?.Content,
                 IsComplete = !string.IsNullOrWhiteSpace(chatChoiceResponse.FinishReason),
                 Model = item.Model,
                 FinishReason = chatChoiceResponse.FinishReason
             };
-
-            yield return responseMessage;
         }
     }
 
@@ -129,15 +127,13 @@ public class GeminiServiceStandardProxy : ILLMCompletionService, ILLMChatComplet
             if (choiceResponse == null)
                 continue;
 
-            var responseMessage = new StreamingToken
+            yield return new StreamingToken
             {
                 Content = choiceResponse.Text,
                 IsComplete = !string.IsNullOrWhiteSpace(choiceResponse.FinishReason),
                 Model = item.Model,
                 FinishReason = choiceResponse.FinishReason
             };
-
-            yield return responseMessage;
         }
     }
 
